@@ -19,7 +19,7 @@ namespace MitaRo.Droid
         {
             _context = context;
         }
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
 

@@ -52,8 +52,10 @@ namespace MitaRo.Droid
         {
             Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
             base.OnCreate(savedInstanceState);
+            MainActivityInstance = this;
 
             Bootstrap.Begin(() => new DeviceInstallationService());
+            ServiceContainer.Register<IPostNotificationPermissionService>(() => new PostNotificationPermissionService());
 
             FirebaseApp.InitializeApp(this);
             Xamarin.Forms.Platform.Android.AppLinks.AndroidAppLinks.Init(this);

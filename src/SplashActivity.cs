@@ -18,9 +18,9 @@ namespace MitaRo.Droid
     {
         static readonly string TAG = "X:" + typeof(SplashActivity).Name;
 
-        public override void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState)
+        protected override void OnCreate(Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState, persistentState);
+            base.OnCreate(savedInstanceState);
 
             // Create your application here
             InvokeMainActivity();

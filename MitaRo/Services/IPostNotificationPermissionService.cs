@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace MitaRo.Services
+{
+    public interface IPostNotificationPermissionService
+    {
+        Task<bool> CheckAndRequestPermissions();
+    }
+}
