@@ -26,8 +26,9 @@ namespace Backend
 
         static void Main(string[] args)
         {
-            new Server(args.Length > 0 ? args[0] : "http://127.0.0.1:5080/");
-            Console.WriteLine("listening on " + (args.Length > 0 ? args[0] : "http://127.0.0.1:5080/"));
+            var prefix = args.Length > 0 ? args[0] : "http://127.0.0.1:5080/";
+            new Server(prefix);
+            Console.WriteLine("listening on " + prefix);
             Thread.Sleep(Timeout.Infinite);
         }
 
