@@ -26,7 +26,7 @@ namespace MitaRo.Droid
             if (e.OldElement != null)
             {
                 Control.RemoveJavascriptInterface("jsBridge");
-                ((HybridWebView)Element).Cleanup();
+                ((HybridWebView)e.OldElement).Cleanup();
             }
 
             if (e.NewElement != null)
@@ -42,7 +42,7 @@ namespace MitaRo.Droid
         {
             if (disposing)
             {
-                ((HybridWebView)Element).Cleanup();
+                ((HybridWebView)Element)?.Cleanup();
             }
 
             base.Dispose(disposing);

@@ -50,7 +50,9 @@ namespace MitaRo.Droid
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
+#if DEBUG
             Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
             base.OnCreate(savedInstanceState);
             MainActivityInstance = this;
 
@@ -105,7 +107,8 @@ namespace MitaRo.Droid
                                     manager.Cancel(notificationId);
                                 } break;
                             case "action":
-                                action = Intent.Extras.GetString("action");
+                                if (FromThisApp(Intent))
+                                    action = Intent.Extras.GetString("action");
                                 break;
                             case "messageId":
                                 {
@@ -162,7 +165,7 @@ namespace MitaRo.Droid
             if (intent != null && intent.Extras != null)
             {
                 var launchURL = intent.GetStringExtra("action");
-                if (launchURL != null)
+                if (launchURL != null && FromThisApp(intent))
                 {
                     if (launchURL.IndexOf("JS:") == 0)
                     {
@@ -189,6 +192,9 @@ namespace MitaRo.Droid
                 }
             }
         }
+
+        // Only the app's own notifications carry a PendingIntent that the app made, so no other app can hand it an action.
+        bool FromThisApp(Intent intent) => (intent.GetParcelableExtra("origin") as PendingIntent)?.CreatorPackage == PackageName;
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {

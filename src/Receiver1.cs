@@ -12,7 +12,7 @@ using System.Net;
 
 namespace MitaRo.Droid
 {
-    [BroadcastReceiver(Exported = true, Enabled = true)]
+    [BroadcastReceiver(Exported = false, Enabled = true)]
     public class Receiver1 : BroadcastReceiver
     {
         public override void OnReceive(Context context, Intent intent)
@@ -34,6 +34,7 @@ namespace MitaRo.Droid
                             {
                                 if (args.Error != null)
                                 {
+                                    Toast.MakeText(context, args.Error.Message, ToastLength.Long).Show();
                                 }
                             }
                         };
@@ -55,7 +56,7 @@ namespace MitaRo.Droid
             else
             {
                 action = intent.GetStringExtra("action");
-                if (action.IndexOf("https://") == 0)
+                if (action?.IndexOf("https://") == 0)
                 {
                     Config.LaunchURL = action;
                     Toast.MakeText(context, "Carregando...", ToastLength.Long).Show();

@@ -30,13 +30,21 @@ namespace MitaRo.Tests
             Phone.Tap(Push(new { link = "JS:abrir(2)", messageId = 42 }));
             Assert.Equal("abrir(2)", Phone.WebView.Scripts[^1]);
             Eventually(() => Server.Read.ContainsKey(42));
+
+            // Another app's action is not taken.
+            Application.Context.StartActivity(new Intent(Application.Context, typeof(MainActivity)).PutExtra("action", "JS:abrir(3)"));
+            Application.Context.StartActivity(new Intent(Application.Context, typeof(MainActivity)).PutExtra("action", "https://example.com/"));
+            Assert.Equal("abrir(2)", Phone.WebView.Scripts[^1]);
+            Assert.Equal("https://members.example/promo", Phone.WebView.Url);
         }
 
         [Fact]
         public void StartFromTapOrIntentHandlesItsExtras()
         {
-            Application.Context.StartActivity(new Intent(Application.Context, typeof(MainActivity)).PutExtra("messageId", 43L));
+            // Another app's action is not taken.
+            Application.Context.StartActivity(new Intent(Application.Context, typeof(MainActivity)).PutExtra("messageId", 43L).PutExtra("action", "https://example.com/"));
             Eventually(() => Server.Read.TryGetValue(43, out var how) && how == "lido-app");
+            Assert.StartsWith(Config.LaunchURL + "?js=", Phone.WebView.Url);
 
             Phone.Top = null; // the app is closed
             // A button with a link does not cancel its notification: nID does.
@@ -44,6 +52,10 @@ namespace MitaRo.Tests
             Phone.Tap(id, 1);
             Assert.Empty(Phone.Notifications);
             Assert.Equal("https://members.example/promo", Phone.WebView.Url);
+
+            Phone.Top = null; // the splash hands its extras on
+            Application.Context.StartActivity(new Intent(Application.Context, typeof(SplashActivity)).PutExtra("messageId", 44L));
+            Eventually(() => Server.Read.ContainsKey(44));
         }
     }
 }

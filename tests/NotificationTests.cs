@@ -85,12 +85,18 @@ namespace MitaRo.Tests
         }
 
         [Fact]
-        public void ReceiverKeepsAnHttpsActionAsLaunchUrl()
+        public void ReceiverKeepsAnHttpsActionAsLaunchUrlOnlyFromTheApp()
         {
-            new Receiver1().OnReceive(Application.Context,
-                new Intent(Application.Context, typeof(Receiver1)).PutExtra("action", "https://members.example/novo"));
+            var intent = new Intent(Application.Context, typeof(Receiver1)).PutExtra("action", "https://members.example/novo");
+            Phone.Broadcast(intent);
+            Assert.NotEqual("https://members.example/novo", Config.LaunchURL);
+            Assert.Empty(Phone.Toasts);
 
+            new Receiver1().OnReceive(Application.Context, intent);
             Assert.Equal("https://members.example/novo", Config.LaunchURL);
+            Assert.Equal("Carregando...", Phone.Toasts[^1]);
+
+            new Receiver1().OnReceive(Application.Context, new Intent(Application.Context, typeof(Receiver1)));
             Assert.Equal("Carregando...", Phone.Toasts[^1]);
         }
     }

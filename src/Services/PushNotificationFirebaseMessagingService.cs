@@ -50,6 +50,7 @@ namespace MitaRo.Droid.Services
             // the whole payload when it is opened.
             Intent notificationIntent = new Intent(this, typeof(MainActivity));
             notificationIntent.PutExtra("nID", notificationID);
+            notificationIntent.PutExtra("origin", PendingIntent.GetActivity(this, 0, new Intent(this, typeof(MainActivity)), PendingIntentFlags.Immutable));
             notificationIntent.AddFlags(ActivityFlags.ClearTop).AddFlags(ActivityFlags.FromBackground);
 
             foreach (var key in data.Keys)
@@ -159,6 +160,8 @@ namespace MitaRo.Droid.Services
                             BitmapFactory.DecodeStream(connection.InputStream)
                             ));
                 }
+
+                connection.Disconnect();
             }
             else
             {

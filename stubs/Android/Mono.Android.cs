@@ -111,6 +111,8 @@ namespace Android.OS
         public string GetString(string key) => Map.GetValueOrDefault(key) as string;
     }
 
+    public interface IParcelable { }
+
     public enum BuildVersionCodes { O = 26 }
 
     public static class Build
@@ -159,6 +161,8 @@ namespace Android.Content
 
         public ContentResolver ContentResolver { get; } = new ContentResolver();
 
+        public string PackageName => Phone.App.GetName().Name;
+
         public object GetSystemService(string name) => name == NotificationService ? new NotificationManager() : null;
 
         public void StartActivity(Intent intent) => Phone.Start(intent);
@@ -193,6 +197,8 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string value) => Put(name, value);
 
+        public Intent PutExtra(string name, IParcelable value) => Put(name, value);
+
         public Intent PutExtras(Bundle extras)
         {
             foreach (var extra in extras.Map)
@@ -207,6 +213,8 @@ namespace Android.Content
         public long GetLongExtra(string name, long defaultValue) => extras.Map.GetValueOrDefault(name) is long value ? value : defaultValue;
 
         public string GetStringExtra(string name) => extras.GetString(name);
+
+        public IParcelable GetParcelableExtra(string name) => extras.Map.GetValueOrDefault(name) as IParcelable;
 
         internal Intent Copy() => new Intent(null, Component) { Action = Action, Data = Data }.PutExtras(extras);
 
@@ -342,18 +350,21 @@ namespace Android.App
     public enum PendingIntentFlags { Immutable = 0x4000000 }
 
     /// <summary>
-    /// Keeps a copy of its intent; sending it starts the activity or has the receiver take the broadcast.
+    /// Keeps a copy of its intent and the package that made it; sending it starts the activity or has the receiver take
+    /// the broadcast.
     /// </summary>
-    public class PendingIntent
+    public class PendingIntent : IParcelable
     {
         Intent intent;
         bool broadcast;
 
+        public string CreatorPackage { get; private set; }
+
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-            => new PendingIntent { intent = intent.Copy() };
+            => new PendingIntent { intent = intent.Copy(), CreatorPackage = context.PackageName };
 
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-            => new PendingIntent { intent = intent.Copy(), broadcast = true };
+            => new PendingIntent { intent = intent.Copy(), broadcast = true, CreatorPackage = context.PackageName };
 
         internal void Send()
         {
@@ -363,7 +374,7 @@ namespace Android.App
                 Phone.Start(intent.Copy());
         }
 
-        public override string ToString() => $"{intent.Component.Name} {intent}";
+        public override string ToString() => $"{intent.Component.Name} {intent}".Trim();
     }
 }
 

@@ -73,6 +73,15 @@ namespace Android
             (button == 0 ? notification.ContentIntent : notification.Actions[button - 1].Intent).Send();
         }
 
+        /// <summary>
+        /// Another app sends a broadcast to one of the app's receivers: only an exported one takes it.
+        /// </summary>
+        public static void Broadcast(Intent intent)
+        {
+            if (intent.Component.GetCustomAttribute<BroadcastReceiverAttribute>().Exported)
+                ((BroadcastReceiver)Activator.CreateInstance(intent.Component)).OnReceive(Application.Context, intent);
+        }
+
         internal static void Start(Intent intent)
         {
             var type = intent.Component;
