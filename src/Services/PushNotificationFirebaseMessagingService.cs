@@ -135,7 +135,7 @@ namespace MitaRo.Droid.Services
                 HttpURLConnection connection = (HttpURLConnection)newURL.OpenConnection();
                 connection.Connect();
 
-                if (connection.ResponseCode == 200)
+                if (connection.ResponseCode == HttpStatus.Ok)
                 {
                     // add image to the notification
                     notificationBuilder.SetLargeIcon(BitmapFactory.DecodeStream(connection.InputStream));
@@ -152,7 +152,7 @@ namespace MitaRo.Droid.Services
                 connection.Connect();
 
 
-                if (connection.ResponseCode == 200)
+                if (connection.ResponseCode == HttpStatus.Ok)
                 {
                     // add image to the notification
                     notificationBuilder.SetStyle(

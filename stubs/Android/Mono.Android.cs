@@ -70,6 +70,8 @@ namespace Java.Net
         public HttpURLConnection OpenConnection() => new HttpURLConnection(spec);
     }
 
+    public enum HttpStatus { Ok = 200 }
+
     public class HttpURLConnection
     {
         static readonly HttpClient client = new HttpClient();
@@ -80,7 +82,7 @@ namespace Java.Net
 
         public void Connect() => response = client.GetAsync(url).Result;
 
-        public int ResponseCode => (int)response.StatusCode;
+        public HttpStatus ResponseCode => (HttpStatus)response.StatusCode;
 
         public Stream InputStream => response.Content.ReadAsStreamAsync().Result;
 
