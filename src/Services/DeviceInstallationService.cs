@@ -107,7 +107,7 @@ namespace MitaRo.Droid.Services
         {
             // Below API level 33 notifications need no runtime permission, so the method returns
             // true without asking.
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 33)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
             // When permission is already granted the method returns true without showing a prompt.
             var status = await Permissions.CheckStatusAsync<PostNotificationsPermission>();

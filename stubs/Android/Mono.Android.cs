@@ -115,7 +115,7 @@ namespace Android.OS
 
     public interface IParcelable { }
 
-    public enum BuildVersionCodes { O = 26 }
+    public enum BuildVersionCodes { O = 26, Tiramisu = 33 }
 
     public static class Build
     {
