@@ -188,12 +188,12 @@ namespace MitaRo.Droid.Services
                 if (!action1.TryGetValue("link", out JToken token))
                 {
                     // the intend will just trigger a BroadcastReceiver
-                    Intent acceptIntent = new Intent(this, typeof(Receiver1));
-                    acceptIntent.PutExtra("nID", notificationID);
-                    acceptIntent.PutExtra("action", "Open");
+                    Intent openIntent = new Intent(this, typeof(Receiver1));
+                    openIntent.PutExtra("nID", notificationID);
+                    openIntent.PutExtra("action", "Open");
                     // The notification ID is used as the request code so the pending intents of
                     // different notifications stay distinct.
-                    pendingIntent = PendingIntent.GetBroadcast(this, notificationID, acceptIntent, PendingIntentFlags.Immutable);
+                    pendingIntent = PendingIntent.GetBroadcast(this, notificationID, openIntent, PendingIntentFlags.Immutable);
                 }
                 else
                 {
@@ -219,15 +219,15 @@ namespace MitaRo.Droid.Services
                         // the intend will just trigger a BroadcastReceiver
 
                         // this is just an example, adapt according to your needs
-                        Intent takeNoteIntent = new Intent(this, typeof(Receiver1));
-                        takeNoteIntent.PutExtra("nID", notificationID);
-                        takeNoteIntent.PutExtra("messageId", messageId);
-                        takeNoteIntent.PutExtra("action", "MarkAsRead");
+                        Intent markAsReadIntent = new Intent(this, typeof(Receiver1));
+                        markAsReadIntent.PutExtra("nID", notificationID);
+                        markAsReadIntent.PutExtra("messageId", messageId);
+                        markAsReadIntent.PutExtra("action", "MarkAsRead");
 
                         // The request code is the negative ID so it differs from the first
                         // button's broadcast. With the same request code, Android would reuse that
                         // PendingIntent and deliver the first button's extras.
-                        secondPendingIntent = PendingIntent.GetBroadcast(this, -notificationID, takeNoteIntent, PendingIntentFlags.Immutable);
+                        secondPendingIntent = PendingIntent.GetBroadcast(this, -notificationID, markAsReadIntent, PendingIntentFlags.Immutable);
                     }
                     else
                     {
