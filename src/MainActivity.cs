@@ -176,8 +176,6 @@ namespace MitaRo.Droid
                         ((MainPage)Application.Current.MainPage).LaunchURL = launchURL;
                     }
 
-                    int nID = intent.GetIntExtra("nID", 0);
-
                     try
                     {
                         var jObj = Newtonsoft.Json.Linq.JObject.Parse(intent.GetStringExtra("content"));
